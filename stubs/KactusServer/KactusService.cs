@@ -10,7 +10,7 @@ using KactusClient.ServiceReference;
 
 namespace KactusServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KactusService : IKactusService
     {
         #region "Estado"
