@@ -29,12 +29,21 @@ namespace KactusClient.Tests
         }
 
         /// <summary>
-        /// A proxy with its channel made and its session opened, as the caller does it.
+        /// A proxy with its channel to the stand-in made, as the caller does it.
         /// </summary>
-        private AppServerProxy Conectar()
+        private AppServerProxy Canal()
         {
             AppServerProxy proxy = new AppServerProxy();
             proxy.Set_Appserver("localhost", puerto.ToString());
+            return proxy;
+        }
+
+        /// <summary>
+        /// A proxy with its session opened.
+        /// </summary>
+        private AppServerProxy Conectar()
+        {
+            AppServerProxy proxy = Canal();
             object datos;
             string error;
             Assert.Equal(0, proxy.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
@@ -67,8 +76,7 @@ namespace KactusClient.Tests
         [Fact]
         public void ProgramLoginOpensTheSession()
         {
-            AppServerProxy proxy = new AppServerProxy();
-            proxy.Set_Appserver("localhost", puerto.ToString());
+            AppServerProxy proxy = Canal();
             object datos;
             string error;
 
@@ -221,8 +229,7 @@ namespace KactusClient.Tests
         [Fact]
         public void ARefusedLoginReturnsOneWithTheServersText()
         {
-            AppServerProxy proxy = new AppServerProxy();
-            proxy.Set_Appserver("localhost", puerto.ToString());
+            AppServerProxy proxy = Canal();
             object datos;
             string error;
 
@@ -233,8 +240,7 @@ namespace KactusClient.Tests
         [Fact]
         public void ACallBeforeProgramLoginRaisesTheServersFault()
         {
-            AppServerProxy proxy = new AppServerProxy();
-            proxy.Set_Appserver("localhost", puerto.ToString());
+            AppServerProxy proxy = Canal();
 
             COMException ex = Assert.Throws<COMException>(() => proxy.BuscarFechaServidor());
 
