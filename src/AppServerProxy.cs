@@ -78,8 +78,9 @@ namespace KactusClient
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the previous one, and it is the only place com
-            // is assigned, so every other member needs this to have run first.
+            // Aborts the previous channel before replacing it. This is the only place com is
+            // assigned, so every other member needs this to have run first.
+            if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
             com = new ServiceWrapper<KactusClient.ServiceReference.IKactusService>(valueA, valueB).Channel;
         }
         #endregion
@@ -91,8 +92,10 @@ namespace KactusClient
         public System.Object AS_ApplyUpdates(System.String ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             // A FaultException is the server's own error, so it is passed on without a retry.
-            // Communication failures and timeouts get exactly one retry after logging in again; an
-            // exception from the retry is not caught here and reaches the caller as it is.
+            // Communication failures get exactly one retry after logging in again; an exception
+            // from the retry is not caught here and reaches the caller as it is. A timeout is
+            // reported with the inactivity message, as the server may already have applied the
+            // delta.
             try
             {
                 object res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -114,12 +117,9 @@ namespace KactusClient
                 return res;
 
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
-                InicializaServer();
-                object res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (res == null) return DBNull.Value;
-                return res;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception e)
             {

@@ -274,7 +274,6 @@ namespace KactusClient.Tests
         {
             object datos;
             string error;
-            int errores;
             int registros;
             object parametros = "";
             object ownerData = "";
@@ -292,21 +291,20 @@ namespace KactusClient.Tests
             Assert.Equal(25, ((object[])datos)[0]);
 
             proxy = Conectar();
+            string proveedor = Proveedor(proxy, "1;Ana");
             PerderSesion();
-            Assert.Same(DBNull.Value, proxy.AS_ApplyUpdates("PERDIDA", Encoding.UTF8.GetBytes("1;Ana"), -1, out errores, ref ownerData));
-
-            proxy = Conectar();
-            PerderSesion();
-            Assert.Equal("1;Ana", Encoding.UTF8.GetString((byte[])proxy.AS_GetRecords("PERDIDA", -1, out registros, 0, "", ref parametros, ref ownerData)));
+            Assert.Equal("1;Ana", Encoding.UTF8.GetString((byte[])proxy.AS_GetRecords(proveedor, -1, out registros, 0, "", ref parametros, ref ownerData)));
         }
 
         [Fact]
         public void CallsThatDoNotRetryRaiseAfterALostSession()
         {
             object salida;
+            int errores;
             object ownerData = "";
             Action<AppServerProxy>[] llamadas =
             {
+                proxy => proxy.AS_ApplyUpdates("P", Encoding.UTF8.GetBytes("1;Ana"), -1, out errores, ref ownerData),
                 proxy => proxy.AS_Execute("P", "", ref ownerData, ref ownerData),
                 proxy => proxy.AS_DataRequest("P", new object[] { "a" }),
                 proxy => proxy.AS_GetProviderNames(),
