@@ -42,8 +42,8 @@ namespace KactusClient
         /// Endpoint arguments from the last Set_Appserver call, reused when the channel has to be
         /// recreated.
         /// </summary>
-        private System.String g_valueA;
-        private System.String g_valueB;
+        private System.String g_Servidor;
+        private System.String g_Puerto;
 
         #endregion
 
@@ -61,7 +61,7 @@ namespace KactusClient
         private void InicializaServer()
         {
 
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_Servidor, this.g_Puerto);
             // Only the value 1 counts as failure here; ProgramLogin itself returns 0 when the
             // channel fails, so that case is not raised at this point.
             if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
@@ -74,14 +74,14 @@ namespace KactusClient
         //***********************************************Class
         //Set Server
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;
             // Aborts the previous channel before replacing it. This is the only place com is
             // assigned, so every other member needs this to have run first.
             if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new ServiceWrapper<KactusClient.ServiceReference.IKactusService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KactusClient.ServiceReference.IKactusService>(pStServidor, pStPuerto).Channel;
         }
         #endregion
 

@@ -11,7 +11,7 @@ namespace  KactusClient
         #region Interface_Tobjeto
         //Tobjeto (2 Unidades)
         //********************
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
 
         /// <summary>
