@@ -24,7 +24,7 @@ namespace KactusClient
         /// Appended after the exception type name when a timeout or communication failure is
         /// reported instead of retried.
         /// </summary>
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         #endregion
 
@@ -119,7 +119,7 @@ namespace KactusClient
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -217,7 +217,7 @@ namespace KactusClient
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -244,7 +244,7 @@ namespace KactusClient
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -272,7 +272,7 @@ namespace KactusClient
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -300,7 +300,7 @@ namespace KactusClient
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -331,7 +331,7 @@ namespace KactusClient
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -415,11 +415,11 @@ namespace KactusClient
             catch (System.ServiceModel.CommunicationException ex)
             {
 
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (System.Exception e)
             {
@@ -447,11 +447,11 @@ namespace KactusClient
             catch (System.ServiceModel.CommunicationException ex)
             {
 
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -477,11 +477,11 @@ namespace KactusClient
             catch (System.ServiceModel.CommunicationException ex)
             {
 
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -512,11 +512,11 @@ namespace KactusClient
             catch (System.ServiceModel.CommunicationException ex)
             {
 
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -540,11 +540,11 @@ namespace KactusClient
             catch (System.ServiceModel.CommunicationException ex)
             {
 
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
@@ -566,11 +566,11 @@ namespace KactusClient
             catch (System.ServiceModel.CommunicationException ex)
             {
 
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (System.Exception ex)
             {
