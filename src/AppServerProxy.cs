@@ -136,12 +136,12 @@ namespace KactusClient
             // A null command text is sent as an empty string and a DBNull Params as "", so the
             // call can still be serialized.
             if (CommandText == null) CommandText = "";
-            if ((Params) is System.DBNull) Params = "";
+            if (Params is System.DBNull) Params = "";
 
             object[] pDataIN;
             // Params must reach the contract as object[]; any single value, including the "" set
             // above, is wrapped in a one-element array.
-            if (Params is object[] && !(Params is System.DBNull)) 
+            if (Params is object[])
                  pDataIN= (object[])Params;
             else { pDataIN = new object[1]; pDataIN[0] = Params;}
 
@@ -530,8 +530,7 @@ namespace KactusClient
             {
                 object[] pIN = (object[])pDataIN;
 
-                int i = com.GenerarRMT(pIN);
-                return i;
+                return com.GenerarRMT(pIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
